@@ -1,0 +1,16 @@
+using System.Xml.Linq;
+
+namespace BraviRa.Sender.Utilities
+{
+    /// <summary>
+    /// Alive creator interface
+    /// </summary>
+    public interface IAliveCreator
+    {
+        /// <summary>
+        /// Creator a XML element with alive information.
+        /// </summary>
+        /// <returns>An XML element</returns>
+        XElement GetAliveMessage();
+    }
+}
