@@ -1,0 +1,9 @@
+namespace BraviRa.Objects.Enums;
+
+public enum SenderType
+{
+    Tcp,
+    Udp,
+    Serial,
+    Database
+}

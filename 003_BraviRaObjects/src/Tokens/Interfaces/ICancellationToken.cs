@@ -1,0 +1,14 @@
+using System.Threading;
+
+namespace BraviRa.Objects.Tokens.Interfaces;
+
+public interface ICancellationToken
+{
+    ManualResetEvent ResetEventToken { get; }
+
+    void Cancel();
+
+    void Reset();
+
+    bool IsCancellationRequested();
+}
