@@ -1,5 +1,6 @@
 using System;
 using System.Xml.Linq;
+using BraviRa.Sender.Utilities.Abstractions;
 
 namespace BraviRa.Sender.Utilities
 {

@@ -6,6 +6,7 @@ using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
 using System.Timers;
+using System.Xml.Linq;
 using BraviRa.Objects.Models.EventAggregator;
 using BraviRa.Objects.Models.Configurations.Interfaces;
 using BraviRa.Objects.Models.Configurations.Senders;
@@ -108,6 +109,20 @@ namespace BraviRa.Sender.Senders.Abstracts
             // Empty on null or empty content, on a part size of 0, or on error; the caller then
             // sends nothing.
             return partialFilesList;
+        }
+
+        /// <summary>
+        /// Wraps one part in an element that tells the receiver how to join the parts back: the
+        /// id they share, their order and count, the UTC time and the file's path.
+        /// </summary>
+        private static string PackData(Guid id, DateTime time, string data, string path, int count, int order)
+        {
+            return new XElement("Data", data,
+                new XAttribute("Id", id),
+                new XAttribute("UtcTime", time),
+                new XAttribute("Path", path),
+                new XAttribute("Order", order),
+                new XAttribute("Count", count)).ToString();
         }
 
         public abstract override void Init(IOutputs config, string senderName);

@@ -1,6 +1,6 @@
 using System.Xml.Linq;
 
-namespace BraviRa.Sender.Utilities
+namespace BraviRa.Sender.Utilities.Abstractions
 {
     /// <summary>
     /// Alive creator interface

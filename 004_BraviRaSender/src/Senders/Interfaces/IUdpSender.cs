@@ -1,0 +1,6 @@
+namespace BraviRa.Sender.Senders.Interfaces
+{
+    public interface IUdpSender : IRemoteSender
+    {
+    }
+}

@@ -1,0 +1,57 @@
+using System.Diagnostics;
+using System.IO;
+using System.Text;
+using BraviRa.Objects.Enums;
+using BraviRa.Objects.Models.Configurations;
+using BraviRa.Objects.Models.Configurations.Senders;
+using BraviRa.Sender.Senders;
+using Xunit;
+using static BraviRa.Tests.Sender.SenderFeed;
+
+namespace BraviRa.Tests.Sender;
+
+/// <summary>
+/// The serial line is a socat pty pair; the README's test command preloads the modem-line
+/// stand-in so that Mono's SerialPort opens the pty.
+/// </summary>
+[Collection("Senders")]
+public class SerialSenderTests
+{
+    [Fact]
+    public void ContentAndAliveMessageArriveAtThePeer()
+    {
+        var directory = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
+        var port = Path.Combine(directory, "ttyBraviRa");
+        var peer = Path.Combine(directory, "peer");
+        using var socat = Process.Start("socat", $"pty,raw,echo=0,link={port} pty,raw,echo=0,link={peer}");
+        Helpers.WaitUntil(() => File.Exists(port) && File.Exists(peer));
+        var received = new StringBuilder();
+        new System.Threading.Thread(() => Read(peer, received)) { IsBackground = true }.Start();
+        var sender = new SerialSender(ManualResetToken, CancellationToken, AliveCreator);
+
+        sender.Init(new Outputs { SerialSenders = { new SerialSenderModel { Name = "serial", PortName = port, Enabled = true } } }, "serial");
+        Helpers.WaitUntil(() => Text(received).Contains("<Alive"));
+        var file = Publish("serial", "over the line");
+
+        Helpers.WaitUntil(() => Text(received).Contains("over the line"));
+        Helpers.WaitUntil(() => file.CheckConditionDestination("serial", s => s == SendingStatus.Success));
+        sender.Stop();
+        socat.Kill();
+    }
+
+    private static string Text(StringBuilder received)
+    {
+        lock (received)
+            return received.ToString();
+    }
+
+    private static void Read(string peer, StringBuilder received)
+    {
+        using var stream = new FileStream(peer, FileMode.Open, FileAccess.Read);
+        var buffer = new byte[4096];
+        int count;
+        while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+            lock (received)
+                received.Append(Encoding.UTF8.GetString(buffer, 0, count));
+    }
+}
