@@ -24,19 +24,25 @@ public class SerialSenderTests
         var port = Path.Combine(directory, "ttyBraviRa");
         var peer = Path.Combine(directory, "peer");
         using var socat = Process.Start("socat", $"pty,raw,echo=0,link={port} pty,raw,echo=0,link={peer}");
-        Helpers.WaitUntil(() => File.Exists(port) && File.Exists(peer));
-        var received = new StringBuilder();
-        new System.Threading.Thread(() => Read(peer, received)) { IsBackground = true }.Start();
-        var sender = new SerialSender(ManualResetToken, CancellationToken, AliveCreator);
+        try
+        {
+            Helpers.WaitUntil(() => File.Exists(port) && File.Exists(peer));
+            var received = new StringBuilder();
+            new System.Threading.Thread(() => Read(peer, received)) { IsBackground = true }.Start();
+            var sender = new SerialSender(ManualResetToken, CancellationToken, AliveCreator);
 
-        sender.Init(new Outputs { SerialSenders = { new SerialSenderModel { Name = "serial", PortName = port, Enabled = true } } }, "serial");
-        Helpers.WaitUntil(() => Text(received).Contains("<Alive"));
-        var file = Publish("serial", "over the line");
+            sender.Init(new Outputs { SerialSenders = { new SerialSenderModel { Name = "serial", PortName = port, Enabled = true } } }, "serial");
+            Helpers.WaitUntil(() => Text(received).Contains("<Alive"));
+            var file = Publish("serial", "over the line");
 
-        Helpers.WaitUntil(() => Text(received).Contains("over the line"));
-        Helpers.WaitUntil(() => file.CheckConditionDestination("serial", s => s == SendingStatus.Success));
-        sender.Stop();
-        socat.Kill();
+            Helpers.WaitUntil(() => Text(received).Contains("over the line"));
+            Helpers.WaitUntil(() => file.CheckConditionDestination("serial", s => s == SendingStatus.Success));
+            sender.Stop();
+        }
+        finally
+        {
+            socat.Kill();
+        }
     }
 
     private static string Text(StringBuilder received)
