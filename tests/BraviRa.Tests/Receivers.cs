@@ -98,11 +98,26 @@ public static class Helpers
     public static void WaitUntil(Func<bool> condition, int seconds = 20)
     {
         var end = DateTime.UtcNow.AddSeconds(seconds);
-        while (!condition())
+        while (!Holds(condition))
         {
             if (DateTime.UtcNow > end)
                 throw new TimeoutException("the condition did not come true");
             Thread.Sleep(100);
+        }
+    }
+
+    /// <summary>
+    /// A condition that can't be read yet (a file being written) does not hold yet.
+    /// </summary>
+    private static bool Holds(Func<bool> condition)
+    {
+        try
+        {
+            return condition();
+        }
+        catch (Exception)
+        {
+            return false;
         }
     }
 

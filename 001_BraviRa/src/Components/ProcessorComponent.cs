@@ -237,7 +237,7 @@ namespace BraviRa.Components
                 using (NLog.ScopeContext.PushProperty("LogSource", " Message Processor |"))
                 {
                     Logger.Info("Processing alive. Waiting for messages...");
-                    WaitHandle.WaitAny(new[]
+                    WaitHandle.WaitAny(new WaitHandle[]
                     {
                         _processorComponentContent.ProcessingAutoResetToken.ResetEventToken,
                         _processorComponentContent.CancellationToken.ResetEventToken

@@ -103,13 +103,13 @@ namespace BraviRa.Factories
             switch (type)
             {
                 case SenderType.Tcp:
-                    return new TcpSender(_manualResetToken, _aliveCreator, _cancellationToken);
+                    return new TcpSender(_manualResetToken, _cancellationToken, _aliveCreator);
                 case SenderType.Udp:
-                    return new UdpSender(_manualResetToken, _aliveCreator,_cancellationToken);
+                    return new UdpSender(_manualResetToken, _cancellationToken, _aliveCreator);
                 case SenderType.Serial:
-                    return new SerialSender(_manualResetToken,_aliveCreator, _cancellationToken);
+                    return new SerialSender(_manualResetToken, _cancellationToken, _aliveCreator);
                 case SenderType.Database:
-                    return new DbSender(_manualResetToken,_aliveCreator, _cancellationToken);
+                    return new DbSender(_manualResetToken, _cancellationToken);
             }
 
             return null;

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Security.Cryptography;
 using System.Text;
 using BraviRa.Objects.Enums;
-using BraviRa.Objects.Extensions;
 using BraviRa.Objects.Models.Configurations.Interfaces;
 using BraviRa.Objects.Models.Entities;
 using BraviRa.Objects.Models.EventAggregator;

@@ -4,6 +4,7 @@ using System.Xml.Linq;
 using BraviRa.Objects.Enums;
 using BraviRa.Objects.Models.Configurations;
 using BraviRa.Objects.Models.Configurations.Senders;
+using BraviRa.Objects.Models.Entities;
 using BraviRa.Objects.Models.EventAggregator;
 using BraviRa.Sender.Senders;
 using EventAggregatorModel;
@@ -92,13 +93,14 @@ public class RemoteSenderTests
     [Fact]
     public void DestinationThatNeverListensEndsFailedWithAResponse()
     {
-        var responses = 0;
-        var subscription = EventAggregator.Instance.Subscribe<SenderResponse>(_ => responses++);
+        StorageFile file = null;
+        var responded = false;
+        var subscription = EventAggregator.Instance.Subscribe<SenderResponse>(_ => responded |= file?.FailedDestinations.ContainsKey("tcp-down") == true);
         var sender = Tcp(new RemoteSenderModel { Name = "tcp-down", SenderType = SenderType.Tcp, Ip = "127.0.0.1", Port = Helpers.FreePort(), Enabled = true });
 
-        var file = Publish("tcp-down", "never", cooldown: 1, attempts: 2);
+        file = Publish("tcp-down", "never", cooldown: 1, attempts: 2);
 
-        Helpers.WaitUntil(() => responses > 0);
+        Helpers.WaitUntil(() => responded);
         Assert.Equal(SendingStatus.Failed, file.Destinations["tcp-down"]);
         Assert.Equal(1, file.FailedDestinations["tcp-down"]);
         EventAggregator.Instance.UnSubscribe(subscription);
