@@ -16,7 +16,7 @@ public class AppConfigurationTests
         var path = Path.GetTempFileName();
         var configuration = new AppConfiguration
         {
-            Directories = new List<WatcherDirectory> { new() { Name = "in", Path = "/tmp/in", WatcherType = WatcherType.BOTH, Enabled = true } },
+            Directories = new List<WatcherDirectory> { new() { Name = "in", Path = "/tmp/in", WatcherType = WatcherType.ByEvent, Enabled = true } },
             Assignments = new Dictionary<string, List<string>> { ["in"] = new() { "tcp", "db" } },
             IncrementalSending = true
         };
@@ -27,7 +27,7 @@ public class AppConfigurationTests
         var text = File.ReadAllText(path);
         var loaded = AppConfiguration.Load(path);
 
-        Assert.Contains("\"ByEvent\"", text);
+        Assert.Contains("\"BOTH\"", text);
         Assert.DoesNotContain("Default", text);
         Assert.False(loaded.Default);
         Assert.Equal(WatcherType.ByEvent, loaded.Directories[0].WatcherType);

@@ -14,7 +14,6 @@ using BraviRa.Objects.Models.Configurations;
 using BraviRa.Objects.Models.Configurations.Directories;
 using BraviRa.Objects.Models.Configurations.Interfaces;
 using BraviRa.Objects.Models.Configurations.Senders;
-using Microsoft.Practices.ServiceLocation;
 using GalaSoft.MvvmLight.Ioc;
 using System.Windows;
 
