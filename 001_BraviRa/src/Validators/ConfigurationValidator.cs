@@ -153,7 +153,7 @@ namespace BraviRa.Validators
                 }
                 if (!Directory.Exists(directory.Path))
                 {
-                    Logger.Warn(@"Path {DirectoryPath} does not exists, directory {directory.Name} will be disabled", directory.Path);
+                    Logger.Warn(@"Path {DirectoryPath} does not exists, directory {directory.Name} will be disabled", directory.Path, directory.Name);
                     directory.Enabled = false;
                     result = false;
                 }

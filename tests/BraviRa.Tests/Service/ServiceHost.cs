@@ -19,7 +19,7 @@ public sealed class ServiceHost : IDisposable
     {
         Root = Directory.CreateDirectory(Path.Combine(Path.GetTempPath(), Path.GetRandomFileName())).FullName;
         Folder = Directory.CreateDirectory(Path.Combine(Root, "service")).FullName;
-        foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => !f.EndsWith(".json")))
+        foreach (var file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => !f.EndsWith(".json") && !f.EndsWith(".log")))
             File.Copy(file, Path.Combine(Folder, Path.GetFileName(file)));
         if (configuration != null)
             AppConfiguration.Save(configuration, Path.Combine(Folder, "IXVEVOFileRelayConfiguration.json"));

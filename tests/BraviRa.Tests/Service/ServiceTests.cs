@@ -95,6 +95,9 @@ public class ServiceTests
         var downPort = Helpers.FreePort();
         var configuration = Configuration("Inbox", host.CreateDirectory("in"), WatcherType.Local, Remote("tcp", SenderType.Tcp, downPort));
         configuration.ValidateConfiguration = true;
+        var missing = Path.Combine(host.Root, "missing");
+        configuration.Directories.Add(new WatcherDirectory { Name = "Missing", Path = missing, WatcherType = WatcherType.Local, Enabled = true });
+        configuration.Assignments["Missing"] = new List<string> { "tcp" };
         foreach (var (server, port) in new[] { ("up-server", sqlServer.Port), ("down-server", Helpers.FreePort()) })
         {
             configuration.Outputs.DatabaseSenders.Add(new DatabaseSenderModel
@@ -111,6 +114,8 @@ public class ServiceTests
         Assert.Contains($"\"127.0.0.1\":{downPort} is not available", host.Log);
         Assert.Contains("Server: \"down-server\" is not available", host.Log);
         Assert.DoesNotContain("up-server\" is not available", host.Log);
+        Assert.Contains($"Path \"{missing}\" does not exists", host.Log);
+        Assert.DoesNotContain($"watcher for \"{missing}\" created", host.Log);
         host.Stop();
     }
 }
