@@ -56,7 +56,7 @@ namespace BraviRa.Objects.Models.Configurations
             }
             catch (Exception e)
             {
-                Logger.Logger.Error(e, "Cannot load configuration from {ConfigurationPath}", path);
+                Logger.Logger.Error("Cannot load configuration from {ConfigurationPath}: {Reason}", path, e.Message);
             }
 
             return new AppConfiguration { Default = true };
