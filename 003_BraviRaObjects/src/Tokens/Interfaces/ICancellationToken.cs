@@ -8,7 +8,5 @@ public interface ICancellationToken
 
     void Cancel();
 
-    void Reset();
-
     bool IsCancellationRequested();
 }

@@ -7,12 +7,12 @@ namespace BraviRa.Objects.Models.Configurations.Interfaces
     {
         List<WatcherDirectory> Directories { get; set; }
 
-        Outputs Outputs { get; set; }
+        Outputs Outputs { get; }
 
         /// <summary>
         /// Key => watcher name, Value => names of the senders that get its files.
         /// </summary>
-        Dictionary<string, List<string>> Assignments { get; set; }
+        Dictionary<string, List<string>> Assignments { get; }
 
         bool IncrementalSending { get; set; }
 

@@ -5,17 +5,15 @@ namespace BraviRa.Objects.Models.Configurations.Interfaces
 {
     public interface IOutputs
     {
-        List<RemoteSenderModel> RemoteSenders { get; set; }
+        List<RemoteSenderModel> RemoteSenders { get; }
 
-        List<DatabaseSenderModel> DatabaseSenders { get; set; }
+        List<DatabaseSenderModel> DatabaseSenders { get; }
 
-        List<SerialSenderModel> SerialSenders { get; set; }
+        List<SerialSenderModel> SerialSenders { get; }
 
         /// <summary>
         /// Minutes between two alive messages.
         /// </summary>
-        int AliveInterval { get; set; }
-
-        List<ISenderModel> ToList();
+        int AliveInterval { get; }
     }
 }

@@ -7,10 +7,10 @@ namespace BraviRa.Objects.Models.Configurations.Interfaces
     /// </summary>
     public interface ISenderModel
     {
-        string Name { get; set; }
+        string Name { get; }
 
         SenderType SenderType { get; }
 
-        bool Enabled { get; set; }
+        bool Enabled { get; }
     }
 }
