@@ -76,14 +76,14 @@ namespace BraviRa.Components
                 if (!file.NoneDestinationsFound())
                 {
                     var newValues = new Dictionary<string, SendingStatus>();
-                    if (file.AnyDestinationsValues((x) => x == SendingStatus.None || x == SendingStatus.Processing))
+                    if (file.AnyDestinationsValues((x) => x == SendingStatus.None || x == SendingStatus.Processing || x == SendingStatus.Waiting))
                     {
-                        // At start, a destination left in Processing was interrupted by the stop,
-                        // so it goes back to None. Success and Failed values are kept.
+                        // At start, a destination left in Processing or Waiting was interrupted by
+                        // the stop, so it goes back to None. Success and Failed values are kept.
                         file.SetFileStatus(FileStatus.New);
                         foreach (var destination in file.Destinations)
                         {
-                            newValues.Add(destination.Key, destination.Value == SendingStatus.Processing ? SendingStatus.None : destination.Value);
+                            newValues.Add(destination.Key, destination.Value is SendingStatus.Processing or SendingStatus.Waiting ? SendingStatus.None : destination.Value);
                         }
                         file.ReSetDestinations(newValues);
                     }

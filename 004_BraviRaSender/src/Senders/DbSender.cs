@@ -66,7 +66,7 @@ namespace BraviRa.Sender.Senders
 					Logger.Info($"Sender {{SenderName}}: File {{StorageFileName}} has been saved into the database", SenderName, message.StorageFile.Name);
 					message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Successful);
 					// A response is signalled only on success or once attempts run out. A
-					// retryable failure just records Failed.
+					// retryable failure just records Waiting.
 					SendResponse();
 				}
 			}
@@ -83,7 +83,7 @@ namespace BraviRa.Sender.Senders
 				else
 				{
 					Logger.Error(e, $"Sender {{SenderName}} : Cannot insert data into database. Retry in {{message.SendCooldown}} seconds...", SenderName, message.SendCooldown);
-					message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Failed);
+					message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Waiting);
 				}
 			}
 		}

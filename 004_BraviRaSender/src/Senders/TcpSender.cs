@@ -161,7 +161,7 @@ namespace BraviRa.Sender.Senders
 					else
 					{
 						Logger.Error("Sender {SenderName} : Cannot send data. Retry in {MessageSendCooldown} seconds...", SenderName, message.SendCooldown);
-						message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Failed);
+						message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Waiting);
 					}
 				}
 

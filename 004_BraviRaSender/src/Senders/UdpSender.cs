@@ -82,7 +82,7 @@ namespace BraviRa.Sender.Senders
 				if (!GetDnsFlushRetryPolicy().Execute(() => SendingMethod.Invoke(outputData)))
 				{
 					// The final failure comes only when attempts reach MaxSendAttempts. Before
-					// that the status is Failed and there is no response.
+					// that the status is Waiting and there is no response.
 					if (message.SendAttempts >= message.MaxSendAttempts)
 					{
 						Logger.Error("Sender {SenderName} : Cannot send data", SenderName);
@@ -92,7 +92,7 @@ namespace BraviRa.Sender.Senders
 					else
 					{
 						Logger.Error("Sender {SenderName} : Cannot send data. Retry in {MessageSendCooldown} seconds...", SenderName, message.SendCooldown);
-						message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Failed);
+						message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Waiting);
 					}
 				}
 

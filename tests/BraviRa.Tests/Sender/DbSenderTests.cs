@@ -51,7 +51,7 @@ public class DbSenderTests
 
         var file = Publish("db-down", "never", cooldown: 1, attempts: 2);
 
-        Helpers.WaitUntil(() => file.CheckConditionDestination("db-down", s => s == SendingStatus.Failed));
+        Helpers.WaitUntil(() => file.CheckConditionDestination("db-down", s => s == SendingStatus.Waiting));
         Assert.False(file.FailedDestinations.ContainsKey("db-down"));
         Helpers.WaitUntil(() => file.FailedDestinations.ContainsKey("db-down"), 30);
         Assert.Equal(1, file.FailedDestinations["db-down"]);

@@ -82,7 +82,7 @@ public class RemoteSenderTests
         var sender = Tcp(new RemoteSenderModel { Name = "tcp-retry", SenderType = SenderType.Tcp, Ip = "127.0.0.1", Port = port, Enabled = true });
 
         var file = Publish("tcp-retry", "second time", cooldown: 1);
-        Helpers.WaitUntil(() => file.CheckConditionDestination("tcp-retry", s => s == SendingStatus.Failed));
+        Helpers.WaitUntil(() => file.CheckConditionDestination("tcp-retry", s => s == SendingStatus.Waiting));
         using var receiver = new TcpReceiver(port);
 
         Assert.Equal("second time", receiver.Next(m => !m.StartsWith("<Alive")));

@@ -85,16 +85,18 @@ public class ProcessingRulesTests
         File.WriteAllText(host.StoragePath, JsonConvert.SerializeObject(new[]
         {
             Stored(Path.Combine(inbox, "unsent.txt"), "left processing", FileStatus.Processing, SendingStatus.Processing, DateTime.UtcNow),
+            Stored(Path.Combine(inbox, "retry.txt"), "left waiting for a retry", FileStatus.Processing, SendingStatus.Waiting, DateTime.UtcNow),
             Stored(Path.Combine(inbox, "sent.txt"), "already sent", FileStatus.Processed, SendingStatus.Success, DateTime.UtcNow)
         }));
         host.Start();
 
         // Unsent files go out on the next processing pass, which a new file starts.
         File.WriteAllText(Path.Combine(inbox, "new.txt"), "new");
-        var received = new[] { tcp.Next(NotAlive), tcp.Next(NotAlive) };
+        var received = new[] { tcp.Next(NotAlive), tcp.Next(NotAlive), tcp.Next(NotAlive) };
         File.WriteAllText(Path.Combine(inbox, "marker.txt"), "marker");
 
         Assert.Contains("left processing", received);
+        Assert.Contains("left waiting for a retry", received);
         Assert.Contains("new", received);
         Assert.Equal("marker", tcp.Next(NotAlive));
         host.Stop();
