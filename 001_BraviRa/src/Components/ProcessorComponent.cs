@@ -83,7 +83,7 @@ namespace BraviRa.Components
                         file.SetFileStatus(FileStatus.New);
                         foreach (var destination in file.Destinations)
                         {
-                            newValues.Add(destination.Key, destination.Value is SendingStatus.Processing or SendingStatus.Waiting ? SendingStatus.None : destination.Value);
+                            newValues.Add(destination.Key, destination.Value == SendingStatus.Processing || destination.Value == SendingStatus.Waiting ? SendingStatus.None : destination.Value);
                         }
                         file.ReSetDestinations(newValues);
                     }
