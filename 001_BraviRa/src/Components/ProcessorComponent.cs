@@ -251,8 +251,8 @@ namespace BraviRa.Components
         {
             StorageFile file = null;
             // Each pass takes the first file still in New status. The loop ends only when none is
-            // left, so each published file must leave New status, or be set to FailedToSend in the
-            // catch below.
+            // left, so each file must leave New status: by being published, or by being set to
+            // FailedToSend below or in the catch.
             do
             {
                 try
@@ -262,6 +262,12 @@ namespace BraviRa.Components
                     if (file != null && file.Destinations.Any())
                     {
                         PublishMessage(file);
+                    }
+                    // A file that has no destinations, or that was gone before it was read, was not
+                    // published and is still New.
+                    if (file?.Status == FileStatus.New)
+                    {
+                        file.SetFileStatus(FileStatus.FailedToSend);
                     }
                 }
                 catch (Exception e)
@@ -309,11 +315,13 @@ namespace BraviRa.Components
         private void FileStatusChanged()
         {
             // Called on every SenderResponse, so statuses are saved as soon as a destination
-            // reports back, without waiting for the next processing pass.
+            // reports back, without waiting for the next processing pass. The files reader is
+            // woken to take in what changed while its file was being sent.
             using (NLog.ScopeContext.PushProperty("LogSource", " Message processor |"))
             {
                 UpdateStatuses();
                 _processorComponentContent.FileManager.SaveStorageToFile(FileStorage.GetAll(), _storageFullPath);
+                _processorComponentContent.ManualResetToken.SetEvent();
             }
         }
 #region InternalMethods
@@ -370,10 +378,12 @@ namespace BraviRa.Components
                 {
                     Logger.Trace("WARN# Actual we update storage file with previous length 0. File : {StorageFilePath}", preparedStorageFile.Path);
                 }
-                // An entry with the same name is still being sent. The new content is skipped for
-                // now rather than replacing the entry in flight.
+                // An entry with the same name is still being sent. The new content goes back to the
+                // transfer list rather than replacing the entry in flight, and is taken in at a
+                // pass after a sender has answered.
                 if (storageSameFileWithDifferentContent.Status == FileStatus.Sending)
                 {
+                    _transferList.Insert(watcherFile);
                     return false;
                 }
                 else if (storageSameFileWithDifferentContent.Status == FileStatus.Processed)

@@ -119,7 +119,7 @@ public class MessageCreator : IMessageCreator
             }
             else
             {
-                senderArgs.StorageFile.SetFileStatus(FileStatus.ReadingError);
+                storageFile.SetFileStatus(FileStatus.ReadingError);
                 Trace("Failed to read the entire file");
                 return senderArgs;
             }

@@ -77,18 +77,18 @@ namespace BraviRa.Validators
             {
                 // A key with no matching watcher is reported, but its destinations are still
                 // checked below.
-                if (!appConfiguration.Directories.Select(d => d.Name).Contains(assignment.Key))
+                if (appConfiguration.Directories?.Select(d => d.Name).Contains(assignment.Key) != true)
                 {
                     Logger.Warn(@"Wrong assignment: Watcher: {AssignmentKey} does not exists", assignment.Key);
                     result = false;
                 }
                 foreach (var destination in assignment.Value)
                 {
-                    if (!appConfiguration.Outputs.RemoteSenders.Select(d => d.Name).Contains(destination))
+                    if (appConfiguration.Outputs.RemoteSenders?.Select(d => d.Name).Contains(destination) != true)
                     {
-                        if (!appConfiguration.Outputs.DatabaseSenders.Select(d => d.Name).Contains(destination))
+                        if (appConfiguration.Outputs.DatabaseSenders?.Select(d => d.Name).Contains(destination) != true)
                         {
-                            if (!appConfiguration.Outputs.SerialSenders.Select(d => d.Name).Contains(destination))
+                            if (appConfiguration.Outputs.SerialSenders?.Select(d => d.Name).Contains(destination) != true)
                             {
                                 Logger.Warn("Wrong assignment: Sender: {Destination} does not exists", destination);
                                 result = false;
@@ -184,9 +184,8 @@ namespace BraviRa.Validators
                 {
                     Logger.Warn("IP or Host not configured: {SenderName}, disabling", sender.Name);
                     sender.Enabled = false;
-                    // This returns at once, so remote senders after this one are not validated and
-                    // keep their current Enabled state.
-                    return false;
+                    result = false;
+                    continue;
                 }
 
                 // Called before the host check so IpValidationResult is always set on the sender,
@@ -249,9 +248,9 @@ namespace BraviRa.Validators
         /// </summary>
         private static bool CheckRemoteSenderDestinations(RemoteSenderModel sender, IAppConfiguration appConfiguration)
         {
-            // Senders sharing type, Ip, Host and Port but with a different name count as
-            // duplicates. Both members of such a pair are disabled, because each sees the other.
-            return !appConfiguration.Outputs.RemoteSenders.Any(x => x.Name != sender.Name &&
+            // Enabled senders sharing type, Ip, Host and Port but with a different name count as
+            // duplicates. Of such a pair only the first is disabled, so the second one stays.
+            return !appConfiguration.Outputs.RemoteSenders.Any(x => x.Enabled && x.Name != sender.Name &&
                                                                     x.SenderType == sender.SenderType &&
                                                                     x.Ip == sender.Ip &&
                                                                     x.Host == sender.Host &&
@@ -274,9 +273,8 @@ namespace BraviRa.Validators
                     switch (sender.SenderType)
                     {
                         case SenderType.Tcp:
-                            var tcpClient = new TcpClient();
-                            tcpClient.Connect(sender.Ip, (int) sender.Port);
-                            tcpClient.Close();
+                            using (var tcpClient = new TcpClient())
+                                tcpClient.Connect(sender.Ip, (int) sender.Port);
                             break;
                         // UDP is connectionless, so Connect only sets the default remote endpoint;
                         // this branch succeeds without anything listening on the port.
@@ -353,8 +351,7 @@ namespace BraviRa.Validators
         {
             try
             {
-                // Only SqlException is caught, so other exceptions from Open, such as an invalid
-                // connection string format, reach the caller.
+                // Any exception counts as unavailable, an invalid connection string format too.
                 using (var connection = new SqlConnection(connectionString))
                 {
                     connection.Open();
@@ -362,7 +359,7 @@ namespace BraviRa.Validators
                     return true;
                 }
             }
-            catch (SqlException)
+            catch (Exception)
             {
                 return false;
             }
@@ -404,17 +401,16 @@ namespace BraviRa.Validators
         /// </summary>
         private static bool ConfrimValidDirectoryAssigment(IAppConfiguration appConfiguration, string name)
         {
-            // A watcher counts as assigned only if the first remote sender that has a non-zero
-            // port, a host or IP, and is listed in the assignment is enabled; database and serial
-            // senders are not considered here, so a watcher feeding only those is disabled by
-            // CheckDirectories.
+            // A watcher counts as assigned if its assignment lists an enabled sender: a remote one
+            // with a non-zero port and a host or IP, a database one or a serial one.
             return appConfiguration.Assignments.Any(a =>
                 a.Key == name &&
-                (appConfiguration.Outputs.RemoteSenders?.FirstOrDefault(s => s.Port != 0 &&
-                                                                             (!string.IsNullOrEmpty(s.Host) ||
-                                                                              !string.IsNullOrEmpty(s.Ip)) &&
-                                                                             a.Value.Any(x => x == s.Name))?.Enabled ==
-                 true));
+                (appConfiguration.Outputs.RemoteSenders?.Any(s => s.Enabled && s.Port != 0 &&
+                                                              (!string.IsNullOrEmpty(s.Host) ||
+                                                               !string.IsNullOrEmpty(s.Ip)) &&
+                                                              a.Value.Any(x => x == s.Name)) == true ||
+                 appConfiguration.Outputs.DatabaseSenders?.Any(s => s.Enabled && a.Value.Contains(s.Name)) == true ||
+                 appConfiguration.Outputs.SerialSenders?.Any(s => s.Enabled && a.Value.Contains(s.Name)) == true));
         }
 
         /// <summary>
@@ -425,7 +421,7 @@ namespace BraviRa.Validators
             // A sender is valid only if some assignment lists it and that assignment's watcher
             // name resolves to an enabled directory; the first directory with that name decides.
             return appConfiguration.Assignments.Any(a =>
-                a.Value.Contains(name) && (appConfiguration.Directories.FirstOrDefault(d => d.Name == a.Key)?.Enabled ?? false));
+                a.Value.Contains(name) && (appConfiguration.Directories?.FirstOrDefault(d => d.Name == a.Key)?.Enabled ?? false));
         }
     }
 }

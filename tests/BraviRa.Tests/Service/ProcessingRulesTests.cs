@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using BraviRa.Objects.Enums;
 using BraviRa.Objects.Models.Configurations;
+using BraviRa.Objects.Models.Configurations.Directories;
 using BraviRa.Objects.Models.Entities;
 using BraviRa.Utilities;
 using Newtonsoft.Json;
@@ -74,6 +75,45 @@ public class ProcessingRulesTests
         File.WriteAllText(Path.Combine(inbox, "marker.txt"), "marker");
 
         Assert.Equal("marker", tcp.Next(NotAlive));
+        host.Stop();
+    }
+
+    [Fact]
+    public void FileOfAWatcherWithoutAssignmentsDoesNotHoldUpTheOthers()
+    {
+        using var tcp = new TcpReceiver();
+        string unassigned = null;
+        using var host = Host(tcp, out var inbox, c =>
+        {
+            unassigned = System.IO.Directory.CreateDirectory(Path.Combine(Path.GetDirectoryName(c.Directories[0].Path), "unassigned")).FullName;
+            c.Directories.Add(new WatcherDirectory { Name = "Unassigned", Path = unassigned, WatcherType = WatcherType.Local, Enabled = true });
+        }).Start();
+
+        File.WriteAllText(Path.Combine(unassigned, "nowhere.txt"), "for nobody");
+        Helpers.WaitUntil(() => host.Stored("nowhere.txt") != null);
+        File.WriteAllText(Path.Combine(inbox, "a.txt"), "for tcp");
+
+        Assert.Equal("for tcp", tcp.Next(NotAlive));
+        host.Stop();
+    }
+
+    [Fact]
+    public void FileChangedWhileItsSendWaitsForARetryIsSentAfterIt()
+    {
+        var port = Helpers.FreePort();
+        using var host = new ServiceHost();
+        var inbox = host.CreateDirectory("in");
+        AppConfiguration.Save(Configuration("Inbox", inbox, WatcherType.Local, Remote("tcp", SenderType.Tcp, port)), Path.Combine(host.Folder, "IXVEVOFileRelayConfiguration.json"));
+        host.Start();
+        var path = Path.Combine(inbox, "data.txt");
+
+        File.WriteAllText(path, "first");
+        host.WaitForLog("Retry in");
+        File.WriteAllText(path, "second");
+        using var tcp = new TcpReceiver(port);
+
+        Assert.Equal("first", tcp.Next(NotAlive, 45));
+        Assert.Equal("second", tcp.Next(NotAlive));
         host.Stop();
     }
 

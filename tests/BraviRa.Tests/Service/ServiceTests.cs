@@ -107,6 +107,13 @@ public class ServiceTests
             });
             configuration.Assignments["Inbox"].Add(server);
         }
+        configuration.Outputs.DatabaseSenders.Add(new DatabaseSenderModel
+        {
+            Name = "malformed", ServerName = "malformed-server", Enabled = true, ProcedureName = "dbo.StoreFile", ConnectionString = "no connection string"
+        });
+        configuration.Assignments["Inbox"].Add("malformed");
+        configuration.Directories.Add(new WatcherDirectory { Name = "ToDatabase", Path = host.CreateDirectory("db"), WatcherType = WatcherType.Local, Enabled = true });
+        configuration.Assignments["ToDatabase"] = new List<string> { "up-server" };
         AppConfiguration.Save(configuration, Path.Combine(host.Folder, "IXVEVOFileRelayConfiguration.json"));
 
         host.Start("Configuration validation not passed");
@@ -114,8 +121,26 @@ public class ServiceTests
         Assert.Contains($"\"127.0.0.1\":{downPort} is not available", host.Log);
         Assert.Contains("Server: \"down-server\" is not available", host.Log);
         Assert.DoesNotContain("up-server\" is not available", host.Log);
+        Assert.Contains("Server: \"malformed-server\" is not available", host.Log);
         Assert.Contains($"Path \"{missing}\" does not exists", host.Log);
         Assert.DoesNotContain($"watcher for \"{missing}\" created", host.Log);
+        Assert.DoesNotContain("does not have any valid assigments", host.Log);
+        host.Stop();
+    }
+
+    [Fact]
+    public void ValidationWithoutRemoteSendersChecksTheAssignments()
+    {
+        using var host = new ServiceHost();
+        var configuration = Configuration("Inbox", host.CreateDirectory("in"), WatcherType.Local);
+        configuration.Outputs.RemoteSenders = null;
+        configuration.Assignments["Inbox"].Add("gone");
+        configuration.ValidateConfiguration = true;
+        AppConfiguration.Save(configuration, Path.Combine(host.Folder, "IXVEVOFileRelayConfiguration.json"));
+
+        host.Start("Configuration validation not passed");
+
+        Assert.Contains("Sender: \"gone\" does not exists", host.Log);
         host.Stop();
     }
 }
