@@ -5,17 +5,22 @@ using System.Collections.Generic;
 namespace BraviRa.Objects.Models.Entities;
 
 /// <summary>
-/// Only writes go through the lock. Reads, Contains, CopyTo, the indexer and enumeration all touch
-/// the list unguarded, so they can race with a writer.
+/// Reads and writes go through the lock; enumeration walks a copy taken under it.
 /// </summary>
 public class ConcurrentList<T> : IList<T>
 {
     #region Public Properties
 
-    /// <summary>
-    /// Count is read without the lock, so it can be stale against a concurrent Add or Remove.
-    /// </summary>
-    public int Count => _internalStorage.Count;
+    public int Count
+    {
+        get
+        {
+            lock (SyncObject)
+            {
+                return _internalStorage.Count;
+            }
+        }
+    }
 
     public bool IsReadOnly { get; }
 
@@ -34,7 +39,10 @@ public class ConcurrentList<T> : IList<T>
 
     public int IndexOf(T item)
     {
-        return _internalStorage.IndexOf(item);
+        lock (SyncObject)
+        {
+            return _internalStorage.IndexOf(item);
+        }
     }
 
     public void Insert(int index, T item)
@@ -79,12 +87,18 @@ public class ConcurrentList<T> : IList<T>
 
     public bool Contains(T item)
     {
-        return _internalStorage.Contains(item);
+        lock (SyncObject)
+        {
+            return _internalStorage.Contains(item);
+        }
     }
 
     public void CopyTo(T[] array, int arrayIndex)
     {
-        _internalStorage.CopyTo(array, arrayIndex);
+        lock (SyncObject)
+        {
+            _internalStorage.CopyTo(array, arrayIndex);
+        }
     }
 
     public bool Remove(T item)
@@ -96,12 +110,14 @@ public class ConcurrentList<T> : IList<T>
     }
 
     /// <summary>
-    /// This enumerates the live list, so a write during enumeration makes the enumerator throw
-    /// InvalidOperationException.
+    /// This enumerates a copy, so a write during enumeration does not disturb it.
     /// </summary>
     public IEnumerator<T> GetEnumerator()
     {
-        return _internalStorage.GetEnumerator();
+        lock (SyncObject)
+        {
+            return new List<T>(_internalStorage).GetEnumerator();
+        }
     }
     #endregion
 
@@ -109,7 +125,7 @@ public class ConcurrentList<T> : IList<T>
 
     IEnumerator IEnumerable.GetEnumerator()
     {
-        return _internalStorage.GetEnumerator();
+        return GetEnumerator();
     }
 
     #endregion
@@ -124,9 +140,20 @@ public class ConcurrentList<T> : IList<T>
 
     public T this[int index]
     {
-        get => _internalStorage[index];
-        // The indexer setter writes without taking the lock.
-        set => _internalStorage[index] = value;
+        get
+        {
+            lock (SyncObject)
+            {
+                return _internalStorage[index];
+            }
+        }
+        set
+        {
+            lock (SyncObject)
+            {
+                _internalStorage[index] = value;
+            }
+        }
     }
 
     #endregion

@@ -207,7 +207,10 @@ public class StorageFile : RawStorageFile
     {
         // The value is cleared only if it is still the same instance the caller read, so a newer
         // result stored meanwhile is kept.
-        if (LastRead == lastReadValue) LastRead = null;
+        lock (this)
+        {
+            if (_lastRead == lastReadValue) _lastRead = null;
+        }
     }
 
     #endregion

@@ -164,8 +164,11 @@ public class StorageFileManager
     /// </summary>
     public void Clear()
     {
-        _dataByPath_All.Clear();
-        _dataByHash_All.Clear();
+        lock (_object)
+        {
+            _dataByPath_All.Clear();
+            _dataByHash_All.Clear();
+        }
     }
 
     /// <summary>
