@@ -62,11 +62,18 @@ namespace BraviRa.Sender.Senders
                 _serialPort.Open();
                 Logger.Trace("{SenderName} - Serial port opened", SenderName);
 
-                _serialPort.Write(message.FileContent);
-                Logger.Trace("{SenderName} - Serial port written", SenderName);
-
-                _serialPort.Close();
-                Logger.Trace("{SenderName} - Serial port closed", SenderName);
+                // The port this call opened is closed even when the write throws, so later sends
+                // and alive messages can open it again.
+                try
+                {
+                    _serialPort.Write(message.FileContent);
+                    Logger.Trace("{SenderName} - Serial port written", SenderName);
+                }
+                finally
+                {
+                    _serialPort.Close();
+                    Logger.Trace("{SenderName} - Serial port closed", SenderName);
+                }
 
                 Logger.Info("Sender {SenderName}: File {StorageFileName} has been sent", SenderName, message.StorageFile.Name);
                 message.StorageFile.SetSenderStatus(SenderName, Objects.Enums.SendingStatus.Successful);
@@ -110,8 +117,14 @@ namespace BraviRa.Sender.Senders
                 // Runs on a timer thread and can overlap a Send on the same port; the open then
                 // fails and only an error is logged.
                 _serialPort.Open();
-                _serialPort.Write(_aliveCreator.GetAliveMessage().ToString());
-                _serialPort.Close();
+                try
+                {
+                    _serialPort.Write(_aliveCreator.GetAliveMessage().ToString());
+                }
+                finally
+                {
+                    _serialPort.Close();
+                }
             }
             catch (Exception)
             {
