@@ -251,10 +251,12 @@ namespace BraviRa.ConfigurationWizard.Configuration
             // being enumerated would throw.
             foreach (var assignment in config.Assignments.ToDictionary(entry => entry.Key, entry => entry.Value.ToList()))
             {
-                // Drops the whole entry when its directory name is no longer configured.
+                // Drops the whole entry when its directory name is no longer configured; its output
+                // names go with it.
                 if (config.Directories.All(d => d.Name != assignment.Key))
                 {
                     config.Assignments.Remove(assignment.Key);
+                    continue;
                 }
 
                 // Drops single output names that match no configured output of any kind.

@@ -136,9 +136,12 @@ namespace BraviRa.ConfigurationWizard.ViewModel.UserControls
         public void ConfigurationChangedNotification()
         {
             // Outputs is rebuilt as a new collection, so the assignment state must be reapplied
-            // and the whole property re-raised.
+            // for the selected directory, if any, and the whole property re-raised.
             PrepareOutputs();
-            UpdateOutputs();
+            if (_selectedDirectory != null)
+            {
+                UpdateOutputs();
+            }
             RaisePropertyChanged("Outputs");
         }
 
@@ -191,9 +194,12 @@ namespace BraviRa.ConfigurationWizard.ViewModel.UserControls
 
         private void Save()
         {
-            // Assignments for the current directory are saved first, because they are otherwise
-            // stored only when the selection changes.
-            _configurationManager.SaveAssignments(Outputs, SelectedDirectory);
+            // Assignments for the current directory, if one is selected, are saved first, because
+            // they are otherwise stored only when the selection changes.
+            if (SelectedDirectory != null)
+            {
+                _configurationManager.SaveAssignments(Outputs, SelectedDirectory);
+            }
             _configurationManager.SaveDirectoriesConfiguration(Directories.ToList());
         }
 
@@ -219,9 +225,9 @@ namespace BraviRa.ConfigurationWizard.ViewModel.UserControls
                 }
 
                 Directories.Remove(SelectedDirectory);
-                // Selecting the last remaining entry also saves the removed directory's
-                // assignments first, since the setter saves for the old selection. On an empty
-                // list the removed one stays selected.
+                // The removed directory is unselected first, so the setter saves no assignments
+                // for it. On an empty list nothing stays selected.
+                _selectedDirectory = null;
                 SelectedDirectory = Directories.LastOrDefault();
                 RaisePropertyChanged("Directories");
                 RaisePropertyChanged("SelectedDirectory");
