@@ -73,14 +73,23 @@ public class SerialSenderTests
             return received.ToString();
     }
 
+    /// <summary>
+    /// Reads until the line goes: a pty whose socat has ended fails the read (EIO).
+    /// </summary>
     private static void Read(string peer, StringBuilder received)
     {
-        using var stream = new FileStream(peer, FileMode.Open, FileAccess.Read);
-        var buffer = new byte[4096];
-        int count;
-        while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
-            lock (received)
-                received.Append(Encoding.UTF8.GetString(buffer, 0, count));
+        try
+        {
+            using var stream = new FileStream(peer, FileMode.Open, FileAccess.Read);
+            var buffer = new byte[4096];
+            int count;
+            while ((count = stream.Read(buffer, 0, buffer.Length)) > 0)
+                lock (received)
+                    received.Append(Encoding.UTF8.GetString(buffer, 0, count));
+        }
+        catch (IOException)
+        {
+        }
     }
 
     /// <summary>
