@@ -15,15 +15,15 @@ namespace BraviRa.ConfigurationWizard
         public MainWindow()
         {
             InitializeComponent();
-            var _configurationManager = new ConfigurationManager();
+            var configurationManager = new ConfigurationManager();
 
             // A fresh manager is created here, so this label reflects a separate instance from the
             // one handed to the view models.
-            _configurationManager.GetConfiguration();
+            configurationManager.GetConfiguration();
 
             // ConfigLocation is read after GetConfiguration so the label shows the path that load
             // resolved.
-            ConfigLabel.Content = _configurationManager.ConfigLocation;
+            ConfigLabel.Content = configurationManager.ConfigLocation;
         }
     }
 }

@@ -11,30 +11,30 @@ namespace BraviRa.Service
 
         #region Components
 
-        private readonly IServiceComponent _serviceSupervisor;
+        private readonly IServiceComponent _serviceComponent;
 
         #endregion
 
         private IContainer components;
 
-        public FileRelayService(IServiceComponent serviceSupervisor)
+        public FileRelayService(IServiceComponent serviceComponent)
         {
             // This call is required by the designer.
             InitializeComponent();
 
-            _serviceSupervisor = serviceSupervisor;
+            _serviceComponent = serviceComponent;
         }
 
         protected override void OnStart(string[] args)
         {
             Logger.Info("Starting service...");
-            _serviceSupervisor.Start();
+            _serviceComponent.Start();
         }
 
         protected override void OnStop()
         {
             Logger.Info("Stopping service...");
-            _serviceSupervisor.Stop();
+            _serviceComponent.Stop();
             // Logged only after Stop returns; if Stop throws, this line is skipped.
             Logger.Info("Service stopped");
         }

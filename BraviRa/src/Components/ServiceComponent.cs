@@ -13,9 +13,9 @@ internal class ServiceComponent : IServiceComponent
     private readonly IServiceComponentContent _serviceComponentContent;
     private IEnumerable<Task>? _tasks;
 
-    public ServiceComponent(IServiceComponentContent serviceSupervisorContent)
+    public ServiceComponent(IServiceComponentContent serviceComponentContent)
     {
-        _serviceComponentContent = serviceSupervisorContent;
+        _serviceComponentContent = serviceComponentContent;
     }
 
     private IEnumerable<Task> InitializeTasks()

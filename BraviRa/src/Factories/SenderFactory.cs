@@ -19,7 +19,7 @@ namespace BraviRa.Factories
         private readonly Dictionary<string, ISender> _databaseSenders;
         private readonly Dictionary<string, ISender> _serialSenders;
         private readonly Dictionary<string, ISender> _tcpSenders;
-        private readonly Dictionary<string, ISender> _udoSenders;
+        private readonly Dictionary<string, ISender> _udpSenders;
 
         public SenderFactory(IManualResetToken manualResetToken, 
             ICancellationToken cancellationToken, 
@@ -30,7 +30,7 @@ namespace BraviRa.Factories
             _aliveCreator = aliveCreator;
 
             _tcpSenders = new Dictionary<string, ISender>();
-            _udoSenders = new Dictionary<string, ISender>();
+            _udpSenders = new Dictionary<string, ISender>();
             _serialSenders = new Dictionary<string, ISender>();
             _databaseSenders = new Dictionary<string, ISender>();
         }
@@ -45,7 +45,7 @@ namespace BraviRa.Factories
                 case SenderType.Tcp:
                     return _tcpSenders.TryGetValue(name, out sender);
                 case SenderType.Udp:
-                    return _udoSenders.TryGetValue(name, out sender);
+                    return _udpSenders.TryGetValue(name, out sender);
                 case SenderType.Serial:
                     return _serialSenders.TryGetValue(name, out sender);
                 case SenderType.Database:
@@ -73,9 +73,9 @@ namespace BraviRa.Factories
                     _tcpSenders[name] = sender;
                     break;
                 case SenderType.Udp:
-                    if (_udoSenders.ContainsKey(name))
+                    if (_udpSenders.ContainsKey(name))
                         return false;
-                    _udoSenders[name] = sender;
+                    _udpSenders[name] = sender;
                     break;
                 case SenderType.Serial:
                     if (_serialSenders.ContainsKey(name))

@@ -54,8 +54,8 @@ public class StorageFile : RawStorageFile
             lock (this)
             {
                 base.Destinations.Clear();
-                foreach (KeyValuePair<string, SendingStatus> var in destination)
-                    base.Destinations[var.Key] = var.Value;
+                foreach (var pair in destination)
+                    base.Destinations[pair.Key] = pair.Value;
             }
         }
     }

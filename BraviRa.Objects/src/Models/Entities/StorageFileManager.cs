@@ -147,11 +147,11 @@ public class StorageFileManager
                 Logger.Logger.Trace("Updated file from Path collection for path : {PreviousPPath}", storageFile.Path);
             }
 
-            if (_dataByHash_All.TryGetValue(file.Hash, out var storageFile_))
+            if (_dataByHash_All.TryGetValue(file.Hash, out var storageFileByHash))
             {
                 _dataByHash_All.Remove(file.Hash);
-                _dataByHash_All[storageFile_.Hash] = storageFile_;
-                Logger.Logger.Trace("Updated file from Hash collection for path : {PreviousHPath}", storageFile_.Path);
+                _dataByHash_All[storageFileByHash.Hash] = storageFileByHash;
+                Logger.Logger.Trace("Updated file from Hash collection for path : {PreviousHPath}", storageFileByHash.Path);
             }
         }
 

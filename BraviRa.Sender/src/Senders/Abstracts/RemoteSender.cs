@@ -63,13 +63,13 @@ namespace BraviRa.Sender.Senders.Abstracts
             // One id shared by every part, so the receiver can join them using order and count.
             Guid id = Guid.NewGuid();
 
-            List<string> lstParts = SplitIntoParts(message.FileContent);
+            List<string> parts = SplitIntoParts(message.FileContent);
 
-            int count = lstParts.Count;
+            int count = parts.Count;
             int order = 1;
 
             Logger.Trace("{SenderName} - SendPartialData - Start iteration", SenderName);
-            foreach (string data in lstParts)
+            foreach (string data in parts)
             {
                 string outputData = Config.PackData ? PackData(id, DateTime.UtcNow, data, message.StorageFile.Path, count, order) : data;
                 Logger.Trace("{SenderName} - SendPartialData - SendMessage", SenderName);
@@ -88,16 +88,16 @@ namespace BraviRa.Sender.Senders.Abstracts
             List<string> partialFilesList = new List<string>();
             try
             {
-                // Parts hold PacketSize / 2 characters, so 1000 text of 10 chars per part with
-                // PacketSize 21 gives 10 per part: 100 parts. PacketSize 1 gives 0 and no parts.
-                int sizeToInt = PacketSize / 2;
-                if (!string.IsNullOrEmpty(fileContent) && sizeToInt > 0)
+                // Parts hold PacketSize / 2 characters: PacketSize 21 gives 10 characters a part,
+                // so 1000 characters make 100 parts. PacketSize 1 gives 0 and no parts.
+                int partSize = PacketSize / 2;
+                if (!string.IsNullOrEmpty(fileContent) && partSize > 0)
                 {
-                    for (int i = 0; i < fileContent.Length; i += sizeToInt)
+                    for (int i = 0; i < fileContent.Length; i += partSize)
                     {
                         // The last part takes the remainder: 25 chars at 10 per part give 10, 10
                         // and 5.
-                        partialFilesList.Add(fileContent.Substring(i, Math.Min(sizeToInt, fileContent.Length - i)));
+                        partialFilesList.Add(fileContent.Substring(i, Math.Min(partSize, fileContent.Length - i)));
                     }
                 }
             }

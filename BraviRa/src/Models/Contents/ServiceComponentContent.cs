@@ -12,20 +12,17 @@ namespace BraviRa.Models.Contents
     /// </summary>
     internal class ServiceComponentContent : IServiceComponentContent
     {
-        /// <summary>
-        /// Parameter watcherSupervisor is exposed as WatcherComponent.
-        /// </summary>
         public ServiceComponentContent(IAppConfiguration appConfiguration,
             ICancellationToken cancellationToken,
             IConfigurationValidator configurationValidator,
-            IWatcherComponent watcherSupervisor,
+            IWatcherComponent watcherComponent,
             IProcessorComponent processorComponent,
             ISenderComponent senderComponent)
         {
             AppConfiguration = appConfiguration;
             CancellationToken = cancellationToken;
             ConfigurationValidator = configurationValidator;
-            WatcherComponent = watcherSupervisor;
+            WatcherComponent = watcherComponent;
             ProcessorComponent = processorComponent;
             SenderComponent = senderComponent;
         }
