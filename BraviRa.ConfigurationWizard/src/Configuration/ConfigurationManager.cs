@@ -217,7 +217,7 @@ namespace BraviRa.ConfigurationWizard.Configuration
 
         private void FindConfiguration()
         {
-            var baseDirectory = Path.GetFullPath(Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory));
+            var baseDirectory = Path.GetFullPath(AppDomain.CurrentDomain.BaseDirectory);
             var smocConfigPath = Path.GetFullPath(Path.Combine(baseDirectory, @"..\DTIQFileRelayConfiguration.json"));
             var localPath = Path.GetFullPath(Path.Combine(baseDirectory, @"IXVEVOFileRelayConfiguration.json"));
 

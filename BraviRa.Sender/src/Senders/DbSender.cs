@@ -63,7 +63,7 @@ namespace BraviRa.Sender.Senders
 						Logger.Trace("{SenderName} - command executed with results {Result}", SenderName, result);
 					}
 
-					Logger.Info($"Sender {{SenderName}}: File {{StorageFileName}} has been saved into the database", SenderName, message.StorageFile.Name);
+					Logger.Info("Sender {SenderName}: File {StorageFileName} has been saved into the database", SenderName, message.StorageFile.Name);
 					message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Successful);
 					// A response is signalled only on success or once attempts run out. A
 					// retryable failure just records Waiting.
@@ -75,14 +75,14 @@ namespace BraviRa.Sender.Senders
 				// With MaxSendAttempts 3, the third failure is final.
 				if (message.SendAttempts >= message.MaxSendAttempts)
 				{
-					Logger.Error(e, $"Sender {{SenderName}} : Cannot insert data into database", SenderName);
+					Logger.Error(e, "Sender {SenderName} : Cannot insert data into database", SenderName);
 					message.StorageFile.SetSenderStatusAsFailed(SenderName);
 					SendResponse();
 				}
 
 				else
 				{
-					Logger.Error(e, $"Sender {{SenderName}} : Cannot insert data into database. Retry in {{message.SendCooldown}} seconds...", SenderName, message.SendCooldown);
+					Logger.Error(e, "Sender {SenderName} : Cannot insert data into database. Retry in {message.SendCooldown} seconds...", SenderName, message.SendCooldown);
 					message.StorageFile.SetSenderStatus(SenderName, SendingStatus.Waiting);
 				}
 			}

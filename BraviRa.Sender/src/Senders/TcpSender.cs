@@ -12,7 +12,6 @@ namespace BraviRa.Sender.Senders
 	using Objects.Tokens.Interfaces;
 	using System.Text;
 	using System.Timers;
-	using System.Xml.Linq;
 	using Senders.Abstracts;
 	using Senders.Interfaces;
 	using Utilities.Abstractions;
@@ -30,7 +29,7 @@ namespace BraviRa.Sender.Senders
 		/// <summary>
 		/// Host wins over Ip whenever Host is non-empty. This is checked again on every send.
 		/// </summary>
-		private Func<string, bool> SendingMethod => !string.IsNullOrEmpty(_host) ? SendTcpMessageToHost : (Func<string, bool>)SendTcpMessageToAddress;
+		private Func<string, bool> SendingMethod => !string.IsNullOrEmpty(_host) ? SendTcpMessageToHost : SendTcpMessageToAddress;
 
         public override void Init(IOutputs outputs, string senderName)
 		{
@@ -58,10 +57,9 @@ namespace BraviRa.Sender.Senders
 
 		protected override void OnTimedEvent(object source, ElapsedEventArgs e)
 		{
-			XElement msg;
 			try
 			{
-				msg = AliveCreator.GetAliveMessage();
+				var msg = AliveCreator.GetAliveMessage();
 
 				// Alive messages go through the same retry policy. Exceptions are only logged, so
 				// the timer keeps firing.

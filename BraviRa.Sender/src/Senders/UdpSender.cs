@@ -29,7 +29,7 @@ namespace BraviRa.Sender.Senders
 		/// <summary>
 		/// Host wins over Ip whenever Host is non-empty. This is checked again on every send.
 		/// </summary>
-		private Func<string, bool> SendingMethod => !string.IsNullOrEmpty(_host) ? SendUdpMessageToHost : (Func<string, bool>)SendUdpMessageToAddress;
+		private Func<string, bool> SendingMethod => !string.IsNullOrEmpty(_host) ? SendUdpMessageToHost : SendUdpMessageToAddress;
 
         public override void Init(IOutputs config, string senderName)
 		{

@@ -20,15 +20,13 @@ internal class ServiceComponent : IServiceComponent
 
     private IEnumerable<Task> InitializeTasks()
     {
-        var tasks = new List<Task>
+        return new List<Task>
         {
             Task.Factory.StartNew(_serviceComponentContent.WatcherComponent.StartWatchers),
             Task.Factory.StartNew(_serviceComponentContent.SenderComponent.InitializeSenders),
             Task.Factory.StartNew(_serviceComponentContent.ProcessorComponent.GetMessagesProcess),
             Task.Factory.StartNew(_serviceComponentContent.ProcessorComponent.ProcessingMessagesProcess)
         };
-
-        return tasks;
     }
 
     public void Start()

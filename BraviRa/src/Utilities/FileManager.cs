@@ -118,8 +118,7 @@ namespace BraviRa.Utilities
             {
                 // FileReader retries up to MaxReadAttempts; if it still throws, an empty
                 // ReadFileResult is returned instead.
-                var content = FileReader.Read(file.Path, file.MaxReadAttempts);
-                return content;
+                return FileReader.Read(file.Path, file.MaxReadAttempts);
             }
             catch (Exception ex)
             {

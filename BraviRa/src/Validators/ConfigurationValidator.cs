@@ -274,13 +274,13 @@ namespace BraviRa.Validators
                     {
                         case SenderType.Tcp:
                             using (var tcpClient = new TcpClient())
-                                tcpClient.Connect(sender.Ip, (int) sender.Port);
+                                tcpClient.Connect(sender.Ip, sender.Port);
                             break;
                         // UDP is connectionless, so Connect only sets the default remote endpoint;
                         // this branch succeeds without anything listening on the port.
                         case SenderType.Udp:
                             var udpClient = new UdpClient();
-                            udpClient.Connect(sender.Ip, (int) sender.Port);
+                            udpClient.Connect(sender.Ip, sender.Port);
                             udpClient.Close();
                             break;
                     }
@@ -290,11 +290,11 @@ namespace BraviRa.Validators
                     switch (sender.SenderType)
                     {
                         case SenderType.Tcp:
-                            var tcpClient = new TcpClient(sender.Host, (int) sender.Port);
+                            var tcpClient = new TcpClient(sender.Host, sender.Port);
                             tcpClient.Close();
                             break;
                         case SenderType.Udp:
-                            UdpClient udpClient = new UdpClient(sender.Host, (int) sender.Port);
+                            UdpClient udpClient = new UdpClient(sender.Host, sender.Port);
                             udpClient.Close();
                             break;
                     }

@@ -57,12 +57,7 @@ public class WatcherFile : IEquatable<WatcherFile>, IEqualityComparer<WatcherFil
     {
         // This throws NullReferenceException if Path or WatcherName is null. XOR also gives the
         // same hash when two fields are swapped.
-        var pro1 = Path.GetHashCode();
-        var pro2 = WatcherName.GetHashCode();
-        var pro3 = MaxReadAttempts.GetHashCode();
-        var pro4 = IsRetrieved.GetHashCode();
-
-        return pro1 ^ pro2 ^ pro3 ^ pro4;
+        return Path.GetHashCode() ^ WatcherName.GetHashCode() ^ MaxReadAttempts.GetHashCode() ^ IsRetrieved.GetHashCode();
     }
 
     #endregion

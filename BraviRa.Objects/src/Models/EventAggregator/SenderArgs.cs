@@ -6,10 +6,6 @@ namespace BraviRa.Objects.Models.EventAggregator;
 
 public class SenderArgs : IEventAggregatorItem
 {
-    #region .ctor
-
-    #endregion
-
     #region Public Properties
 
     public StorageFile StorageFile { get; set; }

@@ -7,7 +7,4 @@ namespace BraviRa.Objects.Models.EventAggregator;
 /// </summary>
 public class SenderResponse : IEventAggregatorItem
 {
-    #region .ctor
-
-    #endregion
 }

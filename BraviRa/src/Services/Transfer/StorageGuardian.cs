@@ -43,10 +43,9 @@ namespace BraviRa.Services.Transfer
         {
             lock (_lockObj)
             {
-                ICollection<WatcherFile> toInsert = null;
                 // first has a value only for the first batch of a path; that batch is parked in
                 // _firstCollection instead of being queued.
-                toInsert = _container.Added(watcherFile, out var first, includeOld);
+                var toInsert = _container.Added(watcherFile, out var first, includeOld);
                 if (first.HasValue)
                 {
                     // Overwrites any earlier parked batch for the same path.
